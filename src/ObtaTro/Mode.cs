@@ -1,0 +1,9 @@
+namespace ObtaTro
+{
+  public enum Mode
+  {
+    Normal,
+    Offline,
+    Download
+  }
+}

@@ -1,0 +1,10 @@
+namespace ObtaTro.Models
+{
+  public enum AppType
+  {
+    Client,
+    Server,
+    TerminalServer,
+    BoServer
+  }
+}

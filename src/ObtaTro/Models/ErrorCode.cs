@@ -1,0 +1,10 @@
+namespace ObtaTro.Models
+{
+  public enum ErrorCode
+  {
+    DatabaseCredentialsInvalid,
+    UrlNotReachable,
+    DownloadPathEmpty,
+    OfflinePathEmpty
+  }
+}

@@ -1,0 +1,10 @@
+namespace ObtaTro.Models
+{
+  public enum GarsalixWinAppType 
+  { 
+    Client, 
+    Server, 
+    TerminalServer, 
+    BoServer
+  }
+}

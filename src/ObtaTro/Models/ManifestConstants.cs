@@ -1,0 +1,7 @@
+namespace ObtaTro.Models
+{
+  public static class ManifestConstants
+  {
+    public const string ModulePathWildcard = "{ModulePath}";
+  }
+}

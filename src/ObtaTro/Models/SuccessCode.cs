@@ -1,0 +1,8 @@
+namespace ObtaTro.Models
+{
+  public enum SuccessCode
+  {
+    AlreadyUpToDate,
+    GarsalixWinNGNotInstalled
+  }
+}

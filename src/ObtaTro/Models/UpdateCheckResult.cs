@@ -1,0 +1,9 @@
+namespace ObtaTro.Models
+{
+  public class UpdateCheckResult
+  {
+    public bool CanRun = false;
+    public ErrorCode? ErrorCode = null;
+    public SuccessCode? SuccessCode = null;
+  }
+}

@@ -1,0 +1,7 @@
+namespace ObtaTro.Providers
+{
+  public interface IAppInfoProvider
+  {
+    IReadOnlyCollection<Models.AppInfo> Installed { get; }
+  }
+}

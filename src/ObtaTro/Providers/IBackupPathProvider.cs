@@ -1,0 +1,7 @@
+namespace ObtaTro.Providers
+{
+  public interface IBackupPathProvider
+  {
+    string? GetPath(Models.AppType appType);
+  }
+}

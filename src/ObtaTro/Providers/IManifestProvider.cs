@@ -1,0 +1,7 @@
+namespace ObtaTro.Providers
+{
+  public interface IManifestProvider
+  {
+    Task<Models.UpdateManifest> GetAsync();
+  }
+}

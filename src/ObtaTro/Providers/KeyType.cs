@@ -1,0 +1,8 @@
+namespace ObtaTro.Providers
+{
+  public enum KeyType
+  {
+    GarsalixWin,
+    Uninstall
+  }
+}

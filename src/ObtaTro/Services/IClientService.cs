@@ -1,0 +1,9 @@
+namespace ObtaTro.Services
+{
+  public interface IClientService
+  {
+    Task RegisterComponentsAsync();
+    Task UnregisterComponentsAsync();
+    Task RollbackAsync();
+  }
+}

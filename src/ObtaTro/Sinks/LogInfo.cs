@@ -1,0 +1,4 @@
+namespace ObtaTro.Sinks
+{
+  public sealed record LogInfo(string Message);
+}
