@@ -1,6 +1,8 @@
 using ObtaTro.ViewModels;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using System.Windows;
+using System.Windows.Threading;
 
 namespace ObtaTro;
 

@@ -44,7 +44,7 @@ namespace ObtaTro.ViewModels
                     return;
                 }
 
-                _args.SetForce(force: true);
+                _args.SetForce(value: true);
             }
 
             _navigationService.Navigate<UpdateCheckViewModel>();

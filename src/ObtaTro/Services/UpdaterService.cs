@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security;
 using System.Threading.Tasks;
-using ObtaTro.App;
 using ObtaTro.Constants;
 using ObtaTro.Models;
 using ObtaTro.Providers;

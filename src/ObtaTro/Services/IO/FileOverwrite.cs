@@ -1,0 +1,8 @@
+namespace ObtaTro.Services.IO
+{
+  public enum FileOverwrite
+  {
+    Force,
+    OnlyWhenExistingOlder
+  }
+}

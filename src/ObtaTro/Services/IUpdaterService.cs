@@ -1,0 +1,10 @@
+using ObtaTro.Models;
+
+namespace ObtaTro.Services
+{
+  public interface IUpdaterService
+  {
+    Task Run(IProgress<UpdateStatus> progressHandler);
+    UpdateStatus GetStatus();
+  }
+}

@@ -1,0 +1,7 @@
+namespace ObtaTro.Services.Updater
+{
+  public interface IUpdateCheckerService
+  {
+    Task<CheckResult?> CheckAsync();
+  }
+}

@@ -1,0 +1,10 @@
+namespace ObtaTro.Services.Updater
+{
+  public enum ResultCode
+  {
+    NotInstalled,
+    UrlNotReachable,
+    IsUpToDate,
+    PathDoesNotExist
+  }
+}

@@ -1,0 +1,11 @@
+namespace ObtaTro.ViewModels
+{
+    public interface INavigateableViewModel
+    {
+    }
+
+    public interface INavigateableViewModelWithData<TData> : INavigateableViewModel
+    {
+        void SetData(TData data);
+    }
+}
