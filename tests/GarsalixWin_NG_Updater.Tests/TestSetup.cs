@@ -1,3 +1,7 @@
+using ObtaTro.Models;
+using ObtaTro.Properties;
+using ObtaTro.Providers;
+using ReleaseServerStub;
 using Xunit;
 
 // Settings, logs and the download URL are process-wide: the tests run one after the other.
@@ -21,4 +25,25 @@ static class TestSetup
         Directory.CreateDirectory(folder);
         return folder;
     }
+
+    /// <summary>Starts the release server stand-in on the folder and points Settings.DownloadUrl at it.</summary>
+    public static ReleaseServer StartReleaseServer(string rootFolder, string password = null)
+    {
+        var server = new ReleaseServer(rootFolder, Settings.Default.DownloadUsername, password ?? Settings.Default.DownloadPassword);
+        Settings.Default["DownloadUrl"] = server.Url;
+        return server;
+    }
+
+    public static void WriteManifest(string folder, string version)
+    {
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "update-manifest.json"),
+            $$"""{ "version": "{{version}}", "regasmFiles": [], "regsvrFiles": [] }""");
+    }
+}
+
+/// <summary>The installed apps, which the program reads from the Windows registry.</summary>
+sealed class InstalledApps(params AppInfo[] apps) : IAppInfoProvider
+{
+    public IReadOnlyCollection<AppInfo> Installed => apps;
 }
