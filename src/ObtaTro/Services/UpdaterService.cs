@@ -463,6 +463,7 @@ namespace ObtaTro.Services
             _downloadPath = Path.Combine(Path.GetTempPath(), $"GarsalixWinUpdate-{Guid.NewGuid()}");
             _appDataDir = Path.Combine(appDataDir, "GarsalixWinNG Updater");
 
+            _garsalixFolder = _settingsService.UserSettings.ComponentsPath;
             if (string.IsNullOrEmpty(_garsalixFolder))
             {
                 _garsalixFolder = @"C:\Windows\GarsalixWin";
@@ -501,6 +502,8 @@ namespace ObtaTro.Services
 
         private void RollbackBo()
         {
+            if (!_appInfoProvider.Installed.Any(x => x.Type == AppType.BoServer)) return;
+
             var boVersion = GetAppVersion(AppType.BoServer);
             var boBackupDir = Path.Combine(_appDataDir, "Backup", boVersion, "Bo");
 

@@ -119,6 +119,7 @@ public sealed class ClientService : IClientService
 
     public async Task RollbackAsync()
     {
+        if (!_appInfoProvider.Installed.Any(app => app.Type == AppType.Client || app.Type == AppType.TerminalServer)) return;
         var isTerminalServer = _appInfoProvider.Installed.Any(app => app.Type == AppType.TerminalServer);
         var backupPath = _backupPathProvider.GetPath(isTerminalServer ? AppType.TerminalServer : AppType.Client);
         var garsalixFolder = _settingsService.UserSettings.ComponentsPath;
