@@ -1,12 +1,15 @@
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media.Animation;
+using ObtaTro.Behaviors;
+using ObtaTro.ViewModels;
 
 namespace ObtaTro.Views;
 
 public partial class UpdateView : UserControl
 {
     Window _window;
+    readonly ProgressBarAnimationBehavior _progressBarAnimation = new();
 
     public UpdateView()
     {
@@ -20,6 +23,8 @@ public partial class UpdateView : UserControl
         Loaded -= UserControl_Loaded;
         _window = Window.GetWindow(this);
         _window.Closing += OnWindowClosing;
+        _progressBarAnimation.Attach(pbStatus);
+        (DataContext as UpdateViewModel)?.RunUpdateCommand.Execute(null);
     }
 
     private void OnWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -31,6 +36,7 @@ public partial class UpdateView : UserControl
     void UserControl_Unloaded(object sender, RoutedEventArgs e)
     {
         _window.Closing -= OnWindowClosing;
+        _progressBarAnimation.Detach();
         Unloaded -= UserControl_Unloaded;
     }
 }

@@ -16,7 +16,7 @@ public sealed class RequiredIfTrue : ValidationAttribute
         var propertyInstance = validationContext.ObjectInstance;
         var type = propertyInstance.GetType();
         var propertyValue = type.GetProperty(PropertyName).GetValue(propertyInstance);
-        if (propertyValue != null && propertyValue is bool && value is string
+        if (propertyValue != null && propertyValue is bool && value is null or string
             && (bool)propertyValue && string.IsNullOrEmpty((string)value))
         {
             return new ValidationResult("Das Feld darf nicht leer sein");
