@@ -1,24 +1,15 @@
 using Microsoft.Extensions.Logging.Abstractions;
 using ObtaTro.Services.IO;
 using Xunit;
+using static ObtaTro.Tests.TestSetup;
 
 namespace ObtaTro.Tests;
 
 public class FileCopyServiceTests
 {
-    static readonly DateTime Old = new(2020, 1, 1), New = new(2024, 1, 1);
-
     readonly FileCopyService _fileCopyService = new(NullLogger<FileCopyService>.Instance);
     readonly string _source = TestSetup.NewFolder();
     readonly string _destination = TestSetup.NewFolder();
-
-    static void WriteFile(string folder, string name, string text, DateTime time)
-    {
-        var path = Path.Combine(folder, name);
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, text);
-        File.SetLastWriteTime(path, time);
-    }
 
     [Fact]
     public void CompareCopy_TakesOnlyTheFilesTheCompareFolderHas()

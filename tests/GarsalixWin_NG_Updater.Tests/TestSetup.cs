@@ -12,11 +12,9 @@ namespace ObtaTro.Tests;
 static class TestSetup
 {
     /// <summary>Points ApplicationData (XDG_CONFIG_HOME) at a fresh folder, so settings.json and the logs start empty.</summary>
-    public static string NewAppData()
+    public static void NewAppData()
     {
-        var folder = NewFolder();
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
-        return folder;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", NewFolder());
     }
 
     public static string NewFolder()
@@ -24,6 +22,16 @@ static class TestSetup
         var folder = Path.Combine(Path.GetTempPath(), "garsalix-tests-" + Guid.NewGuid());
         Directory.CreateDirectory(folder);
         return folder;
+    }
+
+    public static readonly DateTime Old = new(2020, 1, 1), New = new(2024, 1, 1);
+
+    public static void WriteFile(string folder, string name, string text, DateTime lastWriteTime)
+    {
+        var path = Path.Combine(folder, name);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+        File.SetLastWriteTime(path, lastWriteTime);
     }
 
     /// <summary>Starts the release server stand-in on the folder and points Settings.DownloadUrl at it.</summary>

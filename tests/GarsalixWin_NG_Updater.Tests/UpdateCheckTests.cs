@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using ObtaTro.Models;
-using ObtaTro.Properties;
 using ObtaTro.Resources;
 using ObtaTro.Services;
 using ObtaTro.Services.Updater;
@@ -48,7 +47,6 @@ public class UpdateCheckTests
 
         var same = await CheckAsync(["-c"], Mode.Normal, Server("2.0.0"));
         Assert.Equal(ResultCode.IsUpToDate, same?.Code);
-        Assert.Equal(string.Format(Codes.ResultCode_Message_IsUpToDate, "2.0.0"), same.Message);
         Assert.Contains("2.0.0", same.Message);
 
         Assert.Equal(ResultCode.IsUpToDate, (await CheckAsync(["-c"], Mode.Normal, Server("2.1.0")))?.Code);

@@ -6,13 +6,13 @@ using ObtaTro.Services;
 using ObtaTro.Services.Updater;
 using ObtaTro.ViewModels;
 using Xunit;
+using static ObtaTro.Tests.TestSetup;
 
 namespace ObtaTro.Tests;
 
 public class UpdaterTests
 {
     static readonly string[] Zips = ["BO.zip", "Client.zip", "Server.zip"];
-    static readonly DateTime Old = new(2020, 1, 1), New = new(2024, 1, 1);
 
     readonly string _releaseFolder = TestSetup.NewFolder();
 
@@ -49,12 +49,6 @@ public class UpdaterTests
             using var writer = new StreamWriter(entry.Open());
             writer.Write(text);
         }
-    }
-
-    static void WriteFile(string path, string text, DateTime time)
-    {
-        File.WriteAllText(path, text);
-        File.SetLastWriteTime(path, time);
     }
 
     [Fact]
@@ -94,9 +88,9 @@ public class UpdaterTests
         var serverFolder = TestSetup.NewFolder();
         foreach (var file in new[] { "Server.dll", "GmSys.ini", "DiaSys.sdc", "~$intMaster.doc" })
         {
-            WriteFile(Path.Combine(serverFolder, file), "installiert", Old);
+            WriteFile(serverFolder, file, "installiert", Old);
         }
-        WriteFile(Path.Combine(serverFolder, "Modul.dll"), "installiert", New);
+        WriteFile(serverFolder, "Modul.dll", "installiert", New);
         var services = Build(["-c"], Mode.Offline, offlineFolder);
         var settings = services.GetRequiredService<ISettingsService>();
         var componentsFolder = TestSetup.NewFolder();
@@ -126,8 +120,8 @@ public class UpdaterTests
         TestSetup.WriteManifest(offlineFolder, "2.0.0");
         Zip(Path.Combine(offlineFolder, "Server.zip"), ("Server.dll", "neu", New), ("Module/Modul.dll", "neu", New));
         var serverFolder = TestSetup.NewFolder();
-        WriteFile(Path.Combine(serverFolder, "Server.dll"), "installiert", Old);
-        WriteFile(Path.Combine(serverFolder, "Module"), "eine Datei, kein Ordner: das Kopieren scheitert", Old);
+        WriteFile(serverFolder, "Server.dll", "installiert", Old);
+        WriteFile(serverFolder, "Module", "eine Datei, kein Ordner: das Kopieren scheitert", Old);
         var services = Build(["-c"], Mode.Offline, offlineFolder);
         var updater = ActivatorUtilities.CreateInstance<UpdaterService>(services,
             new InstalledApps(new AppInfo(AppType.Server, "1.0.0", serverFolder, "", "")));
