@@ -4,6 +4,7 @@ using ObtaTro.Constants;
 using ObtaTro.Models;
 using ObtaTro.Services;
 using ObtaTro.Services.Updater;
+using ObtaTro.Utils;
 using ObtaTro.ViewModels;
 using Xunit;
 using static ObtaTro.Tests.TestSetup;
@@ -148,5 +149,19 @@ public class UpdaterTests
         Assert.True(status.IsError);
         Assert.IsType<HttpRequestException>(status.Exception);
         Assert.Equal(status.Exception.Message, ActivatorUtilities.CreateInstance<UpdateErrorViewModel>(services).ErrorMessage);
+    }
+
+    [Fact]
+    public void RunWait_ReturnsOnceAToolWritesMoreThanThePipesHold()
+    {
+        // regsvr32, regasm, BOStop and BOInstall run through RunWait; a full output pipe must not stop them
+        var (tool, args) = OperatingSystem.IsWindows()
+            ? ("cmd.exe", "/c for /L %i in (1,1,3000) do @echo 0123456789012345678901234567890123456789")
+            : ("sh", "-c \"yes 0123456789 | head -c 200000; yes 0123456789 | head -c 200000 >&2; exit 3\"");
+
+        var run = Task.Run(() => ProcessRunner.RunWait(tool, args));
+
+        Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "RunWait hängt");
+        Assert.Equal(OperatingSystem.IsWindows() ? 0 : 3, run.Result);
     }
 }

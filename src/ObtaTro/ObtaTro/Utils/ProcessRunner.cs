@@ -18,13 +18,15 @@ public static class ProcessRunner
             CreateNoWindow = true
         };
 
-        var process = new Process
+        using var process = new Process
         {
             StartInfo = startInfo,
             EnableRaisingEvents = true
         };
 
         process.Start();
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
         process.WaitForExit();
         return process.ExitCode;
     }
