@@ -86,6 +86,9 @@ public class UpdateCheckTests
 
         Assert.Equal(ResultCode.PathDoesNotExist, result?.Code);
         Assert.Contains(offlinePath, result.Message);
+
+        // without -f the version check finds no offline manifest and leaves the folder to the path check
+        Assert.Equal(ResultCode.PathDoesNotExist, (await CheckAsync(["-c"], Mode.Offline, Server("1.0.0"), offlinePath))?.Code);
     }
 
     [Fact]

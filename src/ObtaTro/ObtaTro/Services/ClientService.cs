@@ -31,6 +31,11 @@ public sealed class ClientService : IClientService
     public async Task RegisterComponentsAsync()
     {
         var manifest = await _manifestProvider.GetAsync();
+        if (manifest is null)
+        {
+            _logger.LogWarning("Manifest not found under path {Path}", _settingsService.UserSettings.OfflinePath);
+            return;
+        }
         var netAssemblyReg = new NetAssemblyRegistration();
         var exeFiles = Directory.GetFiles(_settingsService.UserSettings.ComponentsPath, "*.*", SearchOption.AllDirectories);
         foreach (var fileName in manifest.RegasmFiles)
@@ -77,6 +82,11 @@ public sealed class ClientService : IClientService
     public async Task UnregisterComponentsAsync()
     {
         var manifest = await _manifestProvider.GetAsync();
+        if (manifest is null)
+        {
+            _logger.LogWarning("Manifest not found under path {Path}", _settingsService.UserSettings.OfflinePath);
+            return;
+        }
         var netAssemblyReg = new NetAssemblyRegistration();
         var exeFiles = Directory.GetFiles(_settingsService.UserSettings.ComponentsPath, "*.*", SearchOption.AllDirectories);
         foreach (var fileName in manifest.RegasmFiles)

@@ -86,6 +86,7 @@ namespace ObtaTro.Services.Updater
     private async Task<bool> IsVersionSameOrHigherAsync()
     {
       var manifest = await _manifestProvider.GetAsync();
+      if (manifest is null) return false;
       var all = _appInfoProvider.Installed;
 
       var newVersion = new Version(manifest.Version);
