@@ -135,6 +135,32 @@ public class UpdaterTests
     }
 
     [Fact]
+    public async Task FailedComponentUpdate_OnATerminalServer_RestoresTheServerWithoutTheComponents()
+    {
+        var offlineFolder = TestSetup.NewFolder();
+        TestSetup.WriteManifest(offlineFolder, "2.0.0");
+        Zip(Path.Combine(offlineFolder, "Server.zip"), ("Server.dll", "neu", New));
+        Zip(Path.Combine(offlineFolder, "Client.zip"), ("Komponente.dll", "neu", New), ("Module/Modul.dll", "neu", New));
+        var serverFolder = TestSetup.NewFolder();
+        WriteFile(serverFolder, "Server.dll", "installiert", Old);
+        var componentsFolder = TestSetup.NewFolder();
+        WriteFile(componentsFolder, "Komponente.dll", "installiert", Old);
+        WriteFile(componentsFolder, "Module", "eine Datei, kein Ordner: das Kopieren scheitert", Old);
+        var services = Build(["-c"], Mode.Offline, offlineFolder);
+        var settings = services.GetRequiredService<ISettingsService>();
+        settings.UserSettings.ComponentsPath = componentsFolder;
+        settings.Save();
+        var updater = ActivatorUtilities.CreateInstance<UpdaterService>(services,
+            new InstalledApps(new AppInfo(AppType.TerminalServer, "1.0.0", serverFolder, "", "")));
+
+        await updater.Run(null);
+
+        Assert.True(updater.GetStatus().IsError);
+        Assert.Equal("installiert", File.ReadAllText(Path.Combine(serverFolder, "Server.dll")));
+        Assert.False(File.Exists(Path.Combine(serverFolder, "Komponente.dll")));
+    }
+
+    [Fact]
     public async Task ZipMissingOnTheServer_EndsTheRunInError_ShownOnTheErrorScreen()
     {
         Zip(Path.Combine(_releaseFolder, "gemowinng", "BO.zip"), ("inhalt.txt", "BO", New));

@@ -385,7 +385,8 @@ namespace ObtaTro.Services
                 _fileCopyService.RemoveReadOnlyAttribute(serverDir);
 
                 SetProgress("Erstelle ein Backup vom Server", 50);
-                var backupDir = GetAppBackupPath(installType);
+                // ein Terminal-Server sichert seine Komponenten unter "TerminalServer", den Server daher unter "Server"
+                var backupDir = Path.Combine(_appDataDir, "Backup", GetAppVersion(installType), AppType.Server.ToString());
                 _fileCopyService.Copy(serverDir, backupDir, newServerDir);
 
                 SetProgress("Kopiere Server", 55);
@@ -412,7 +413,7 @@ namespace ObtaTro.Services
 
             var isTerminalServer = _appInfoProvider.Installed.Any(app => app.Type == AppType.TerminalServer);
 
-            var backupPath = GetAppBackupPath(isTerminalServer ? AppType.TerminalServer : AppType.Server);
+            var backupPath = Path.Combine(_appDataDir, "Backup", GetAppVersion(isTerminalServer ? AppType.TerminalServer : AppType.Server), AppType.Server.ToString());
             if (Directory.Exists(backupPath))
             {
                 var serverInstallPath = _appInfoProvider.Installed
