@@ -44,13 +44,13 @@ namespace ObtaTro.ViewModels
             _logSinkSubscriber = new LogSinkSubscriber(i => AddLogMessage(i.Message), null, null, logEmitterSink);
 
             LogDocument = CreateLogDocument();
-            RunUpdateCommand = new AsyncRelayCommand(() => Task.Run(async () => await RunUpdateAsync()));
+            RunUpdateCommand = new AsyncRelayCommand(RunUpdateAsync);
         }
 
         private async Task RunUpdateAsync()
         {
             var progress = new Progress<UpdateStatus>(x => OnStatusChange(x));
-            await _updaterService.Run(progress);
+            await Task.Run(() => _updaterService.Run(progress));
         }
 
         private void AddLogMessage(string message)
