@@ -212,13 +212,13 @@ namespace ObtaTro.Services
                 {
                     if (_settingsService.UserSettings.Mode == Mode.Offline)
                     {
-                        SetProgress($"{fileName} wird kopiert ...");
+                        lock (_status) SetProgress($"{fileName} wird kopiert ...");
                         var sourcePath = Path.Combine(_settingsService.UserSettings.OfflinePath, @file);
                         File.Copy(sourcePath, destinationFile);
                     }
                     else
                     {
-                        SetProgress($"Lade {fileName} herunter ...");
+                        lock (_status) SetProgress($"Lade {fileName} herunter ...");
 
                         var updatePath = $"/gemowinng/{@file}";
                         await _downloadService.DownloadFile(updatePath, destinationFile);
@@ -232,7 +232,7 @@ namespace ObtaTro.Services
 
                 if (_settingsService.UserSettings.Mode != Mode.Download)
                 {
-                    SetProgress($"Entpacke {fileName} ...", _status.Progress += 5);
+                    lock (_status) SetProgress($"Entpacke {fileName} ...", _status.Progress += 5);
 
                     var filePath = Path.Combine(_downloadPath, @file);
                     var unzipPath = Path.Combine(_downloadPath, fileName);
