@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using ObtaTro.Constants;
 using System.Windows;
+using Microsoft.Extensions.Logging;
 
 namespace ObtaTro;
     
@@ -45,13 +46,16 @@ public static class Program
                 var checkResult = checker.CheckAsync().GetAwaiter().GetResult();
                 if (checkResult == null)
                     updater.Run(null).Wait();
-            } catch
+            } catch (Exception e)
             {
+                Ioc.Default.GetService<ILoggerFactory>()?.CreateLogger(nameof(Program)).LogError(e, "Fehler bei Prüfung oder Update");
                 return 1;
             }
 
 
             PrintLogPath();
+            if (arguments.IsSilent)
+                return 0;
             Console.WriteLine("\nDrücken Sie Enter um fortzufahren...");
             Console.ReadLine();
             return 0;

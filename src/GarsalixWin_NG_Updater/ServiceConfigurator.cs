@@ -67,7 +67,10 @@ namespace ObtaTro
                         if (!Arguments.IsConsoleMode)
                              loggerConfig.WriteTo.Sink(logEmitter, restrictedToMinimumLevel: LogEventLevel.Information);
 
-                        logBuilder.AddSerilog(loggerConfig.CreateLogger());
+                        var logger = loggerConfig.CreateLogger();
+                        // die Async-Sinks puffern: beim Beenden leeren, sonst gehen die letzten Einträge verloren
+                        AppDomain.CurrentDomain.ProcessExit += (_, _) => logger.Dispose();
+                        logBuilder.AddSerilog(logger);
                     });
         }
 
