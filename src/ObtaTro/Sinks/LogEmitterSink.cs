@@ -26,7 +26,8 @@ namespace ObtaTro.Sinks
       var info = new LogInfo(message);
 
       // Iterate over a copy so observers may unsubscribe while being notified
-      var observers = _observers.ToList();
+      List<IObserver<LogInfo>> observers;
+      lock (_observers) observers = _observers.ToList();
       foreach (var observer in observers)
       {
         observer.OnNext(info);
@@ -35,9 +36,12 @@ namespace ObtaTro.Sinks
 
     public IDisposable Subscribe(IObserver<LogInfo> observer)
     {
-      if (!_observers.Contains(observer)) 
+      lock (_observers)
       {
-        _observers.Add(observer);
+        if (!_observers.Contains(observer)) 
+        {
+          _observers.Add(observer);
+        }
       }
 
       return new Unsubscriber<LogInfo>(_observers, observer);
@@ -56,9 +60,12 @@ namespace ObtaTro.Sinks
 
       public void Dispose()
       {
-        if (_observers.Contains(_observer))
+        lock (_observers)
         {
-          _observers.Remove(_observer);
+          if (_observers.Contains(_observer))
+          {
+            _observers.Remove(_observer);
+          }
         }
       }
     }
