@@ -43,7 +43,7 @@ public sealed class ClientService : IClientService
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(fileName));
+                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -62,7 +62,7 @@ public sealed class ClientService : IClientService
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(fileName));
+                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -94,7 +94,7 @@ public sealed class ClientService : IClientService
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(fileName));
+                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -112,7 +112,7 @@ public sealed class ClientService : IClientService
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(fileName));
+                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -133,7 +133,7 @@ public sealed class ClientService : IClientService
         var isTerminalServer = _appInfoProvider.Installed.Any(app => app.Type == AppType.TerminalServer);
         var backupPath = _backupPathProvider.GetPath(isTerminalServer ? AppType.TerminalServer : AppType.Client);
         var garsalixFolder = _settingsService.UserSettings.ComponentsPath;
-        if (Directory.Exists(backupPath))
+        if (Directory.Exists(backupPath) && Directory.EnumerateFileSystemEntries(backupPath).Any())
         {
             _logger.LogInformation("Backup von Komponenten wird wiederhergestellt");
             await UnregisterComponentsAsync();
