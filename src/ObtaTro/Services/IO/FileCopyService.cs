@@ -115,7 +115,7 @@ namespace ObtaTro.Services.IO
       var filter = DefaultFilesToSkip.Concat(filesToSkip);
 
       return files
-        .Where(x => x.Attributes != FileAttributes.System)
+        .Where(x => !x.Attributes.HasFlag(FileAttributes.System))
         .Where(x => filter.Contains(x.Name, StringComparer.OrdinalIgnoreCase) is false)
         .ToArray();
     }
