@@ -47,7 +47,8 @@ public sealed class AppInfoProvider : IAppInfoProvider
                     continue;
                 }
                 var registrySubKeyName = GetSubKeyNameByAppType(appType.Value);
-                using var regGarsalixKey = _registryProvider.Get(KeyType.GarsalixWin).OpenSubKey(registrySubKeyName);
+                using var garsalixKey = _registryProvider.Get(KeyType.GarsalixWin);
+                using var regGarsalixKey = garsalixKey.OpenSubKey(registrySubKeyName);
                 var appInfo = new AppInfo(appType.Value,
                     key.GetValue(RegistryKeyConstants.Uninstall.DisplayVersion) as string,
                     GetAppPathByAppType(appType.Value),
@@ -60,8 +61,9 @@ public sealed class AppInfoProvider : IAppInfoProvider
 
             uninstallKey.Close();
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            _logger.LogError(e, "Failed to read the installed apps from the registry");
             return list;
         }
         return list;
