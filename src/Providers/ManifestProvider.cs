@@ -26,8 +26,7 @@ public sealed class ManifestProvider : IManifestProvider
         {
             return GetFromOfflinePath();
         }
-        var manifest = await GetFromUrlAsync();
-        return manifest;
+        return await GetFromUrlAsync();
     }
 
     private async Task<UpdateManifest> GetFromUrlAsync()

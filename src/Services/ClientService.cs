@@ -37,13 +37,13 @@ public sealed class ClientService : IClientService
             return;
         }
         var netAssemblyReg = new NetAssemblyRegistration();
-        var exeFiles = Directory.GetFiles(_settingsService.UserSettings.ComponentsPath, "*.*", SearchOption.AllDirectories);
+        var componentFiles = Directory.GetFiles(_settingsService.UserSettings.ComponentsPath, "*.*", SearchOption.AllDirectories);
         foreach (var fileName in manifest.RegasmFiles)
         {
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
+                    ?? componentFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -62,7 +62,7 @@ public sealed class ClientService : IClientService
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
+                    ?? componentFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -88,13 +88,13 @@ public sealed class ClientService : IClientService
             return;
         }
         var netAssemblyReg = new NetAssemblyRegistration();
-        var exeFiles = Directory.GetFiles(_settingsService.UserSettings.ComponentsPath, "*.*", SearchOption.AllDirectories);
+        var componentFiles = Directory.GetFiles(_settingsService.UserSettings.ComponentsPath, "*.*", SearchOption.AllDirectories);
         foreach (var fileName in manifest.RegasmFiles)
         {
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
+                    ?? componentFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);
@@ -112,7 +112,7 @@ public sealed class ClientService : IClientService
             try
             {
                 var path = GetComponentFilePath(fileName)
-                    ?? exeFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
+                    ?? componentFiles.FirstOrDefault(x => x.EndsWith(Path.DirectorySeparatorChar + fileName));
                 if (!File.Exists(path))
                 {
                     _logger.LogWarning("File {FileName} not found under path {Path}", fileName, _settingsService.UserSettings.ComponentsPath);

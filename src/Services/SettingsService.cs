@@ -18,10 +18,7 @@ public sealed class SettingsService : ISettingsService
     public SettingsService(ILogger<SettingsService> logger)
     {
         _logger = logger;
-        _filePath = Path.Combine(new string[]
-        {
-            PathConstants.SettingsFilePath
-        });
+        _filePath = PathConstants.SettingsFilePath;
         _serializerOptions = new JsonSerializerOptions { WriteIndented = true };
         _serializerOptions.Converters.Add(new NullEmptyStringConverter());
         Load();

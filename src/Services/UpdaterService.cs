@@ -604,10 +604,9 @@ namespace ObtaTro.Services
 
         private string GetAppBackupPath(AppType appType)
         {
-            var serverVersion = GetAppVersion(appType);
-            var serverBackupDir = Path.Combine(_appDataDir, "Backup", serverVersion, appType.ToString());
+            var appVersion = GetAppVersion(appType);
 
-            return serverBackupDir;
+            return Path.Combine(_appDataDir, "Backup", appVersion, appType.ToString());
         }
     }
 }

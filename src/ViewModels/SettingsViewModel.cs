@@ -283,9 +283,7 @@ namespace ObtaTro.ViewModels
                 return 1;
             }
 
-            int exitCode = ProcessRunner.RunWait("reg", $"import \"{fileName}\"");
-
-            return exitCode;
+            return ProcessRunner.RunWait("reg", $"import \"{fileName}\"");
         }
 
         private void EmbeddedResourceToFile(string fileName, string resourceKey)

@@ -125,9 +125,7 @@ namespace ObtaTro.Services.Updater
 
       try
       {
-        var result = await _downloadService.CanDownload("/gemowinng/update-manifest.json");
-
-        return result;
+        return await _downloadService.CanDownload("/gemowinng/update-manifest.json");
       }
       catch (Exception e)
       {
